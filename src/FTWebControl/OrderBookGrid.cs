@@ -21,7 +21,7 @@ public class OrderBookGrid : GridView
     public string Symbol { get { return Get<string>(); } set { Set(value); } }
     public string Status { get { return Get<string>(); } set { Set(value); } }
     public string ProductType { get { return Get<string>(); } set { Set(value); } }
-    public string ProductTypeVal { get { return Get<string>(); } set { Set(value); } }
+    public string ProductTypeVal { get; set; }
     public string ExchangeOrdNo { get { return Get<string>(); } set { Set(value); } }
     public int MarketSegmentId { get { return Get<int>(); } set { Set(value); } }
     public int Token { get { return Get<int>(); } set { Set(value); } }

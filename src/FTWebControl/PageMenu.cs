@@ -9,6 +9,7 @@ public class PageMenu : BulletedList
     public void CreatePageMenu(string title)
     {
         DisplayMode = BulletedListDisplayMode.HyperLink;
+        Items.Clear();
         SiteMapNodeCollection nodes = new SiteMapNodeCollection(SiteMap.RootNode.GetAllNodes());
         nodes.Add(SiteMap.RootNode);
         foreach (SiteMapNode node in nodes)

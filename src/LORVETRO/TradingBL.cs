@@ -37,7 +37,11 @@ public static class CommonMethods
     // Exchange, normal segment id, market segment id
     static readonly string[][] Exchanges = { new[] { "NSE", "1", "1" }, new[] { "BSE", "3", "2" } };
 
-    public static string AMOLicenseAllowedForUser { get; set; }
+    public static string AMOLicenseAllowedForUser
+    {
+        get { return (string)HttpContext.Current.Session["AMOLicense"]; }
+        set { HttpContext.Current.Session["AMOLicense"] = value; }
+    }
 
     public static DataTable GetExchangeswithNormalSegmentId(string exchangesAllowed, bool normalSegment, bool isMobile)
     {
