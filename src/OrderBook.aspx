@@ -32,7 +32,7 @@
     <asp:Button ID="btnConfirm" runat="server" Text="Yes" OnClick="btnConfirm_Click" />
     <asp:Button ID="btnNo" runat="server" Text="No" OnClick="btnNo_Click" />
 </div>
-<div id="divpopupSecondLevelAuth" runat="server" style="display:none">
+<div id="divpopupSecondLevelAuth" runat="server">
     <asp:Label ID="lblAuthMsg" runat="server" /> <input type="text" id="txtOtp" runat="server" />
     <asp:Button ID="btnAuth" runat="server" OnClick="btnAuthenticate_Click" />
     <asp:LinkButton ID="hpGenerateCipher" runat="server" OnClick="hpGenerateCipher_Click" />

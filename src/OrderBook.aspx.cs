@@ -49,7 +49,7 @@ public partial class OrderBook : LORVETRO.BasePage, System.Web.SessionState.IReq
 
                 if (Request["LOGINALLOWEDERROR"] != null)
                 {
-                    lblErrorTxt.Text = Request.QueryString["LOGINALLOWEDERROR"].ToString();
+                    lblErrorTxt.Text = HttpUtility.HtmlEncode(Request.QueryString["LOGINALLOWEDERROR"].ToString());
                 }
                 else
                 {
@@ -203,7 +203,7 @@ public partial class OrderBook : LORVETRO.BasePage, System.Web.SessionState.IReq
                     if (ScripDesC.IndexOf("AMP;") != -1)
                         ScripDesC = ScripDesC.Replace("AMP;", "&");
 
-                    lblDescription.Text = ScripDesC;
+                    lblDescription.Text = HttpUtility.HtmlEncode(ScripDesC);
                 }
                 else
                 {
@@ -314,8 +314,6 @@ public partial class OrderBook : LORVETRO.BasePage, System.Web.SessionState.IReq
                 {
                     Utility.SetAuthenticationStatus(true);
                     secondLeveAuthStatus = Utility.CheckSeconLevelAuthStatus(SessionManager.GetLoggedinUser.UserId, SessionManager.GetLoggedinUser.GroupId, false);
-
-                    secondLeveAuthStatus = false;
                 }
             }
             if (secondLeveAuthStatus)

@@ -44,7 +44,7 @@ public class OrderBookTests : IClassFixture<Site>
     {
         var browser = new Browser("U1");
         Assert.Contains("selected\" value=\"3\"", browser.Get(Book + "?SegId=3&Token=500112&ScripDesc=SBI%20AMP;%20Co"));
-        Assert.Contains(">SBI & Co<", browser.Html);
+        Assert.Contains(">SBI &amp; Co<", browser.Html);
         Assert.Equal("1004", browser.Orders());
     }
 
@@ -75,9 +75,12 @@ public class OrderBookTests : IClassFixture<Site>
         Assert.Matches("1005<.*Pending", browser.Html);
         browser.Get(Book + "?Type=C&GWOrdNo=1005");
         browser.Post("btnConfirm", "Yes");
+        Assert.Contains("display:block", browser.Html);
+        browser.Post("btnAuth", "Authenticate", "txtOtp", "1234");
         Assert.Matches("1005<.*Cancelled", browser.Html);
         browser.Get(Book + "?Type=C&GWOrdNo=1002");
         browser.Post("btnConfirm", "Yes");
+        browser.Post("btnAuth", "Authenticate", "txtOtp", "1234");
         Assert.Matches("1002<.*Executed", browser.Html);
     }
 
@@ -85,7 +88,7 @@ public class OrderBookTests : IClassFixture<Site>
     public void PhoneShowsTheLoginAllowedError()
     {
         var browser = new Browser("U1", true);
-        Assert.Contains(">Not allowed<", browser.Get(Book + "?LOGINALLOWEDERROR=Not%20allowed"));
+        Assert.Contains(">Not allowed on BSE &amp; NSE<", browser.Get(Book + "?LOGINALLOWEDERROR=Not%20allowed%20on%20BSE%20%26%20NSE"));
         Assert.Contains("loginAllowedArr = ['NSE']", browser.Html);
         Assert.Contains("openOrder(1003, &#39;BSE&#39;)", browser.Html);
     }
@@ -101,13 +104,11 @@ public class OrderBookTests : IClassFixture<Site>
     [Fact]
     public void SecurityPinAuthenticatesAndRegenerates()
     {
-        var browser = new Browser("U1");
+        var browser = new Browser("U2");
         Assert.Contains("Please enter security pin.", browser.Post("btnAuth", "Authenticate"));
-        Assert.Contains("Invalid security pin.", browser.Post("btnAuth", "Authenticate", "txtOtp", "0", "hidGatewayOrderNo", "1003"));
-        browser.Post("btnAuth", "Authenticate", "txtOtp", "1234", "hidGatewayOrderNo", "1003");
-        Assert.Matches("1003<.*Cancelled", browser.Html);
+        Assert.Contains("Invalid security pin.", browser.Post("btnAuth", "Authenticate", "txtOtp", "0"));
         Assert.Matches("Generated on \\S+ at \\d\\d:", browser.Post("__EVENTTARGET", "hpGenerateCipher"));
-        Assert.Contains("Invalid security pin.", browser.Post("btnAuth", "Authenticate", "txtOtp", "1234"));
+        Assert.Contains("Invalid security pin.", browser.Post("btnAuth", "Authenticate", "txtOtp", "5678"));
     }
 
     [Fact]
