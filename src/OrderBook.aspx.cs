@@ -38,9 +38,9 @@ public partial class OrderBook : LORVETRO.BasePage, System.Web.SessionState.IReq
             IsMobileRequest = Utility.IsMobileDevice();
             IsTabletDevice = Utility.IsTabletDevice();
             strCSS = Utility.IncludeCSS("Grid");
-            hpGenerateCipher.Text = LORVETRO.GenericBL.ConfigManager.GENERATE_CIPHER_CAPTION;
-            lblAuthMsg.Text = strOtpMsg.ToString();
-            btnAuth.Text = LORVETRO.GenericBL.ConfigManager.AUTHENTICATE_BUTTON_CAPTION;
+            hpGenerateCipher.Text = ConfigManager.GENERATE_CIPHER_CAPTION;
+            lblAuthMsg.Text = strOtpMsg;
+            btnAuth.Text = ConfigManager.AUTHENTICATE_BUTTON_CAPTION;
 
             if (IsMobileRequest)
             {
@@ -64,7 +64,7 @@ public partial class OrderBook : LORVETRO.BasePage, System.Web.SessionState.IReq
             divCancel.Visible = false;
             objUser = SessionManager.GetLoggedinUser;
             strLoginAllowedArr = CommonMethods.ReturnLoginAllowedArray(objUser.LoginAllowed);
-            if ((objUser != null))
+            if (objUser != null)
             {
                 strUserCode = objUser.UserCode;
                 strUserId = objUser.UserId;
@@ -87,9 +87,8 @@ public partial class OrderBook : LORVETRO.BasePage, System.Web.SessionState.IReq
                     cmbExchange.DataValueField = "SegmentId";
                     cmbExchange.DataBind();
 
-                    int iAMOLicenseForLoggedInUser = Convert.ToInt32(objUser.AMOLicenseAllowedForUser);
-                    string sAMOLicenseForLoggedInUser = CommonMethods.AllowedAMOLicense(iAMOLicenseForLoggedInUser);
-                    CommonMethods.AMOLicenseAllowedForUser = sAMOLicenseForLoggedInUser;
+                    CommonMethods.AMOLicenseAllowedForUser = CommonMethods.AllowedAMOLicense(
+                        Convert.ToInt32(objUser.AMOLicenseAllowedForUser));
 
                     //Order Status
                     cmbStatus.DataSource = CommonMethods.GetOrderStatus();
@@ -199,7 +198,7 @@ public partial class OrderBook : LORVETRO.BasePage, System.Web.SessionState.IReq
 
                 if (Request.QueryString["ScripDesc"] != null)
                 {
-                    string ScripDesC = Request.QueryString["ScripDesc"].ToString();
+                    string ScripDesC = Request.QueryString["ScripDesc"];
                     if (ScripDesC.IndexOf("AMP;") != -1)
                         ScripDesC = ScripDesC.Replace("AMP;", "&");
 
@@ -212,14 +211,14 @@ public partial class OrderBook : LORVETRO.BasePage, System.Web.SessionState.IReq
 
                 if (IsMobileRequest && Request.QueryString["Type"] != null && Request.QueryString["GWOrdNo"] != null)
                 {
-                    hidGatewayOrderNo.Value = Request.QueryString["GWOrdNo"].ToString();
-                    if (Request.QueryString["Type"].ToString() == "C")
+                    hidGatewayOrderNo.Value = Request.QueryString["GWOrdNo"];
+                    if (Request.QueryString["Type"] == "C")
                     {
-                        CancelOrder(Request.QueryString["GWOrdNo"].ToString());
+                        CancelOrder(Request.QueryString["GWOrdNo"]);
                     }
-                    else if (Request.QueryString["Type"].ToString() == "COMS")
+                    else if (Request.QueryString["Type"] == "COMS")
                     {
-                        CancelOrder(Request.QueryString["GWOrdNo"].ToString());
+                        CancelOrder(Request.QueryString["GWOrdNo"]);
                     }
                 }
             }
@@ -227,9 +226,8 @@ public partial class OrderBook : LORVETRO.BasePage, System.Web.SessionState.IReq
             {
                 lblDescription.Text = "";
             }
-            int iAMOLicenseForLoggedInUser = Convert.ToInt32(objUser.AMOLicenseAllowedForUser);
-            string sAMOLicenseForLoggedInUser = CommonMethods.AllowedAMOLicense(iAMOLicenseForLoggedInUser);
-            CommonMethods.AMOLicenseAllowedForUser = sAMOLicenseForLoggedInUser;
+            CommonMethods.AMOLicenseAllowedForUser = CommonMethods.AllowedAMOLicense(
+                Convert.ToInt32(objUser.AMOLicenseAllowedForUser));
             OrderBookUC.BindOrderBook();
         }
         catch (Exception ex)
@@ -277,7 +275,7 @@ public partial class OrderBook : LORVETRO.BasePage, System.Web.SessionState.IReq
                 txtOtp.Value = "";
                 txtOtp.Focus();
                 txtOtp.Attributes.Add("type", "password");
-                if (SessionManager.GetLoggedinUser.VendorId=='4'.ToString())
+                if (SessionManager.GetLoggedinUser.VendorId=="4")
                 {
                     divpopupSecondLevelAuth.Style.Add("display", "none");
                 }
@@ -392,7 +390,7 @@ public partial class OrderBook : LORVETRO.BasePage, System.Web.SessionState.IReq
 
             if (strResponse.Length > 0)
             {
-                string[] arrTxt = strResponse.Split(Convert.ToChar("|"));
+                string[] arrTxt = strResponse.Split('|');
 
                 if (arrTxt[0] == "0")
                 {
@@ -434,8 +432,8 @@ public partial class OrderBook : LORVETRO.BasePage, System.Web.SessionState.IReq
             divCancel.Visible = false;
             divOrderBook1.Visible = false;
             User objUser = SessionManager.GetLoggedinUser;
-            string strResponse = Utility.ReGenerateCipherCode(objUser.UserId, objUser.GroupId, 2.ToString());
-            string[] arrTxt = strResponse.Split(Convert.ToChar("|"));
+            string strResponse = Utility.ReGenerateCipherCode(objUser.UserId, objUser.GroupId, "2");
+            string[] arrTxt = strResponse.Split('|');
             if (arrTxt[0] == "0" && arrTxt[1] != "" && arrTxt[2] != "")
             {
                 // Msg on regeneration of cipher code
