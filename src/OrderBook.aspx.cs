@@ -198,11 +198,11 @@ public partial class OrderBook : LORVETRO.BasePage, System.Web.SessionState.IReq
 
                 if (Request.QueryString["ScripDesc"] != null)
                 {
-                    string ScripDesC = Request.QueryString["ScripDesc"];
-                    if (ScripDesC.IndexOf("AMP;") != -1)
-                        ScripDesC = ScripDesC.Replace("AMP;", "&");
+                    string scripDesc = Request.QueryString["ScripDesc"];
+                    if (scripDesc.IndexOf("AMP;") != -1)
+                        scripDesc = scripDesc.Replace("AMP;", "&");
 
-                    lblDescription.Text = HttpUtility.HtmlEncode(ScripDesC);
+                    lblDescription.Text = HttpUtility.HtmlEncode(scripDesc);
                 }
                 else
                 {
@@ -305,16 +305,16 @@ public partial class OrderBook : LORVETRO.BasePage, System.Web.SessionState.IReq
     {
         try
         {
-            bool secondLeveAuthStatus = false;
+            bool secondLevelAuthStatus = false;
             if (IsMobileRequest)
             {
                 if (ConfigManager.CONST_SECONDLEVEL_AUTH_STATUS == "ON")
                 {
                     Utility.SetAuthenticationStatus(true);
-                    secondLeveAuthStatus = Utility.CheckSeconLevelAuthStatus(SessionManager.GetLoggedinUser.UserId, SessionManager.GetLoggedinUser.GroupId, false);
+                    secondLevelAuthStatus = Utility.CheckSecondLevelAuthStatus(SessionManager.GetLoggedinUser.UserId, SessionManager.GetLoggedinUser.GroupId, false);
                 }
             }
-            if (secondLeveAuthStatus)
+            if (secondLevelAuthStatus)
             {
                 ShowHideAuthDetails(true, IsMobileRequest);
             }
@@ -376,17 +376,17 @@ public partial class OrderBook : LORVETRO.BasePage, System.Web.SessionState.IReq
     /// </summary>
     private bool AuthenticateUser()
     {
-        bool blnSucesss = false;
+        bool blnSuccess = false;
         string strErrorMsg = string.Empty;
         string responseCode = string.Empty;
         string strResponse = string.Empty;
         try
         {
-            User objBROTP = SessionManager.GetLoggedinUser;
+            User objUser = SessionManager.GetLoggedinUser;
 
             responseCode = txtOtp.Value.Trim();
 
-            strResponse = Utility.Authenticate(objBROTP.UserId, objBROTP.GroupId, responseCode, false, objBROTP.SSOEnabled, objBROTP.SSOAPPId, objBROTP.SSOInstanceId);
+            strResponse = Utility.Authenticate(objUser.UserId, objUser.GroupId, responseCode, false, objUser.SSOEnabled, objUser.SSOAPPId, objUser.SSOInstanceId);
 
             if (strResponse.Length > 0)
             {
@@ -394,7 +394,7 @@ public partial class OrderBook : LORVETRO.BasePage, System.Web.SessionState.IReq
 
                 if (arrTxt[0] == "0")
                 {
-                    blnSucesss = true;
+                    blnSuccess = true;
                 }
                 else
                 {
@@ -408,7 +408,7 @@ public partial class OrderBook : LORVETRO.BasePage, System.Web.SessionState.IReq
             ErrorLog.WriteLog("OrderEnry.aspx", "AuthenticateUser",
                 GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
         }
-        return blnSucesss;
+        return blnSuccess;
 
     }
 

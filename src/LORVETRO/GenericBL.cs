@@ -70,7 +70,7 @@ public static class Utility
         HttpContext.Current.Session["AuthenticationStatus"] = status;
     }
 
-    public static bool CheckSeconLevelAuthStatus(string userId, string groupId, bool isAuthenticated)
+    public static bool CheckSecondLevelAuthStatus(string userId, string groupId, bool isAuthenticated)
     {
         return (bool)HttpContext.Current.Session["AuthenticationStatus"] && !isAuthenticated;
     }
