@@ -22,12 +22,12 @@ public partial class OrderBook : LORVETRO.BasePage, System.Web.SessionState.IReq
     LORVETRO.TradingBL.User objUser;
     protected bool IsMobileRequest;
     protected bool IsTabletDevice;
-    protected new System.Web.Profile.DefaultProfile Profile
+    protected System.Web.Profile.DefaultProfile Profile
     {
         get { return (System.Web.Profile.DefaultProfile)this.Context.Profile; }
     }
 
-    protected new ASP.global_asax ApplicationInstance
+    protected ASP.global_asax ApplicationInstance
     {
         get { return (ASP.global_asax)this.Context.ApplicationInstance; }
     }
